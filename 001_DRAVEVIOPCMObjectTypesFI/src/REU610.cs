@@ -21,14 +21,12 @@ using System.IO;
 using System.Security.Permissions;
 using System.Windows.Forms;
 using System.Xml;
-using Crownwood.DotNetMagic.Docking;
 
 using DRAVEVIO.PCM.PCMInterfaces;
 using DRAVEVIO.PCM.PCMInterfaces.Tools;
 using DRAVEVIO.PCM.PCMInterfaces.Data.ParameterDataServer;
 using DRAVEVIO.PCM.Data;
 using DRAVEVIO.PCM.Data.EnumTypes ;
-using DRAVEVIO.PCM.Utility.ExceptionHandling;
 using DRAVEVIO.PCM.Utility.Exceptions;
 using DRAVEVIO.PCM.ObjectTypes;
 using DRAVEVIO.PCM.ObjectTypes.FI.REU;
@@ -39,7 +37,6 @@ using DRAVEVIO.PCM.Utility.Logging;
 using DRAVEVIO.FI.ConfigurationWizardAvanti;
 using DRAVEVIO.FI.ParameterDispatcher;
 
-using DRAVEVIO.PCM.ObjectTypes.FI.REU610; 
 using DRAVEVIO.PCM.PCMInterfaces.Communication;
 
 
@@ -765,7 +762,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
 		public DRAVEVIO.PCM.PCMInterfaces.Tools.PST.IPCMParameterDispatcher GetParameterDispatcher()
 		{
 			// A new dispatcher is created on every call; none is cached.
-			return (DRAVEVIO.PCM.PCMInterfaces.Tools.PST.IPCMParameterDispatcher) new ParameterDispatcher.ParameterDispatcher();
+			return (DRAVEVIO.PCM.PCMInterfaces.Tools.PST.IPCMParameterDispatcher) new DRAVEVIO.FI.ParameterDispatcher.ParameterDispatcher();
 		}
 
 		#endregion IPCMParameterDispatcherBroker

@@ -9,13 +9,10 @@ using System.ComponentModel;
 using System.Windows.Forms;
 using System.Resources;
 
-using Crownwood.DotNetMagic.Common;
-using Crownwood.DotNetMagic.Docking;
 using Crownwood.DotNetMagic.Controls;
 
 using DRAVEVIO.PCM.Data;
 using DRAVEVIO.PCM.Data.EnumTypes;
-using DRAVEVIO.PCM.Utility.ExceptionHandling;
 using DRAVEVIO.PCM.PCMInterfaces;
 using DRAVEVIO.PCM.ObjectTypes.FI.REU;
 
