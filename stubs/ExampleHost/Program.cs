@@ -1,12 +1,20 @@
 // Example host: starts REU610 the way the configuration tool does and prints what each job gives.
 using System;
+using System.Collections;
 using System.ComponentModel;
+using System.Globalization;
+using DRAVEVIO.PCM.Data;
 using DRAVEVIO.PCM.Data.EnumTypes;
+using DRAVEVIO.PCM.ObjectTypes.FI;
 using DRAVEVIO.PCM.PCMInterfaces;
+using DRAVEVIO.PCM.PCMInterfaces.Communication;
+using DRAVEVIO.PCM.PCMInterfaces.Tools;
+using DRAVEVIO.PCM.PCMInterfaces.Data.ParameterDataServer;
+using DRAVEVIO.PCM.ProjectDataServer;
 
 namespace ExampleHost
 {
-	public static class Program
+	public static partial class Program
 	{
 		public const string FunctionID = "PHLPTOC";
 		public const string FunctionRevision = "1";
@@ -15,6 +23,17 @@ namespace ExampleHost
 		{
 			Project p = new Project("PCM600", DataStructureType.PST, FunctionID, FunctionRevision);
 			Identity(p);
+			Verbs(p);
+			Parents(p);
+			Hooks(p);
+			Parameters(p);
+			Menu(p);
+			LNs(p);
+			Descriptions(p);
+			Dispatchers(p);
+			Documents(p);
+			Protocols(p);
+
 			return 0;
 		}
 
@@ -41,6 +60,150 @@ namespace ExampleHost
 				Show("ObjectTools in " + type, p.Reu.ObjectTools);
 			}
 			p.Kernel.PCMNavigator.Active = DataStructureType.PST;
+		}
+
+		private static void Verbs(Project p)
+		{
+			Console.WriteLine("2. Verbs");
+			foreach (PCMVerb verb in p.Reu.GetVerbs(p.Ied))
+				Show("verb " + verb.Caption, verb.Visible ? "visible" : "hidden");
+		}
+
+		private static void Parents(Project p)
+		{
+			Console.WriteLine("3. Accepted parents");
+			foreach (DataStructureType type in new DataStructureType[] { DataStructureType.NoDefinedType, DataStructureType.PST, DataStructureType.DataObjects })
+			{
+				DataStructureObjectType[] types = p.Reu.GetAcceptedParentsByType(type);
+				Show("by type in " + type, types == null ? null : string.Join(", ", Array.ConvertAll(types, t => t.ToString())));
+			}
+			Show("by name", p.Reu.GetAcceptedParentsByName(DataStructureType.PST));
+		}
+
+		private static void Hooks(Project p)
+		{
+			Console.WriteLine("4. Structure hooks");
+			DataStructureObject dso = (DataStructureObject)p.Ied.Dso;
+			dso.SetPropertyValue("PwdCloseSpaParamValue", 0);
+			p.Reu.ObjectCreate(p.Bay, p.Ied, HookPhase.BeforePersisted);
+			p.Reu.ObjectCreate(p.Bay, p.Ied, HookPhase.AfterPersisted);
+			Show("PwdCloseSpaParamValue after create", dso.GetPropertyValue("PwdCloseSpaParamValue"));
+			dso.SetPropertyValue("IEDType", "reu610");
+			p.Reu.PropertyChange(DataStructureObject.DefaultTable, "IEDType", REU610.REUType.REU610, "reu610", p.Ied);
+			Show("IEDType after \"reu610\"", dso.GetPropertyValue("IEDType").GetType().Name + "." + dso.GetPropertyValue("IEDType"));
+			dso.SetPropertyValue("SCLIedType", "");
+			p.Reu.PropertyChange(DataStructureObject.DefaultTable, "IEDType", "reu610", REU610.REUType.REU610, p.Ied);
+			Show("SCLIedType after IEDType", dso.GetPropertyValue("SCLIedType"));
+			p.Reu.PropertyChange(DataStructureObject.DefaultTable, "SCLIedType", "", "REU610", p.Ied);
+			Show("SCLIedType change leaves IEDType", dso.GetPropertyValue("IEDType"));
+			p.Reu.ObjectDelete(p.Bay, p.Ied, HookPhase.BeforePersisted);
+			p.Reu.ObjectCopy(p.Ied, p.Bay, p.Ied, HookPhase.AfterPersisted);
+			p.Reu.ObjectMove(p.Ied, p.Bay, p.Bay, HookPhase.AfterPersisted);
+			p.Reu.ObjectInsert(p.Ied, p.Bay, p.Bay, HookPhase.AfterPersisted);
+			Show("Accept delete/move/caption/copy", p.Reu.AcceptChildDelete(p.Function) + "/" + p.Reu.AcceptChildMove(p.Function) + "/" + p.Reu.AcceptChildCaptionChange(p.Function) + "/" + p.Reu.AcceptChildCopy(p.Function));
+		}
+
+		/// <summary>The function's parameters as the host's data server holds them.</summary>
+		public static IParameterTypeData[] LoadParameters(Project p, ParameterDataServer server)
+		{
+			IParameterTypeData[] parameters = p.Reu.GetParameters(p.Function);
+			server.Load(p.Function, parameters);
+			return parameters;
+		}
+
+		private static void ShowParameters(IParameterTypeData[] parameters)
+		{
+			foreach (IParameterTypeData data in parameters)
+			{
+				string text = data.Caption + " (" + data.Type + ") = " + data.Parameter.GetValue() + " " + data.Unit + ", " + data.Access[0].Access;
+				if (data.Type == ParameterType.NUMERIC)
+					text += ", " + data.MinimumValue + ".." + data.MaximumValue + " step " + data.Step;
+				foreach (ListElement choice in data.ValueChoice)
+					text += ", " + choice.Value + "=" + choice.Description;
+				Show(data.NativeName, text);
+			}
+		}
+
+		private static void Parameters(Project p)
+		{
+			Console.WriteLine("5. Parameters of " + p.Function.Caption);
+			ParameterDataServer server = new ParameterDataServer();
+			IParameterTypeData[] parameters = LoadParameters(p, server);
+			ShowParameters(parameters);
+			server.SetValue(p.Function, "Operation", "0");
+			Console.WriteLine("  after Operation = 0:");
+			ShowParameters(parameters);
+			Project missing = new Project(p.Kernel.ProductID, DataStructureType.PST, "PHIPTOC", "1");
+			Show("function without a parameter file", missing.Reu.GetParameters(missing.Function));
+		}
+
+		private static void ShowMenu(IParameterMenu menu, string indent)
+		{
+			Console.WriteLine(indent + menu.Name + " \"" + ((PST.ParameterMenu)menu).Caption + "\"" + (menu.LinkedParameter == null ? "" : " -> " + menu.LinkedParameter));
+			foreach (IParameterMenu sub in menu.Menus)
+				ShowMenu(sub, indent + "  ");
+		}
+
+		private static void Menu(Project p)
+		{
+			Console.WriteLine("6. Menu of " + p.Function.Caption);
+			ShowMenu(p.Reu.GetMenu(p.Function), "  ");
+			Project other = new Project(p.Kernel.ProductID, DataStructureType.PST, FunctionID, FunctionRevision);
+			foreach (DictionaryEntry e in other.Reu.GetActiveSettingGroupParameters(other.Ied))
+				Show("active setting group parameter " + e.Key, e.Value.Equals(other.Function.GuidValue) ? other.Function.Caption : e.Value);
+		}
+
+		private static void LNs(Project p)
+		{
+			Console.WriteLine("7. Parameters and menus of the LN " + p.LN.Caption);
+			string dir;
+			foreach (IParameterTypeData data in p.Reu.GetParametersForLNs(p.LN, out dir))
+				Show("parameter " + data.NativeName, data.Caption);
+			Show("resources", dir);
+			foreach (IParameterTypeData data in p.Reu.GetLanguageMappedParametersForLNs(p.LN, out dir))
+				Show("language mapped parameter " + data.NativeName, data.Caption);
+			Console.WriteLine("  menu:");
+			ShowMenu(p.Reu.GetMenusForLNs(p.LN, out dir), "    ");
+			Console.WriteLine("  language mapped menu:");
+			ShowMenu(p.Reu.GetLanguageMappedMenusForLNs(p.LN, out dir), "    ");
+		}
+
+		private static void Descriptions(Project p)
+		{
+			Console.WriteLine("8. Descriptions and cultures");
+			foreach (CultureInfo culture in p.Reu.GetSupportedCultures())
+			{
+				Hashtable texts = p.Reu.GetParameterDescriptions(culture, "IEC");
+				Show("culture " + culture.Name, texts.Count + " texts, caption_StartValue = " + texts["caption_StartValue"]);
+			}
+			Hashtable events = p.Reu.GetCommunicationEventDescriptions(new CultureInfo("fi-FI"), "IEC");
+			Show("event descriptions for fi-FI", events.Count + " texts, E1 = " + events["E1"]);
+		}
+
+		private static void Dispatchers(Project p)
+		{
+			Console.WriteLine("10. Dispatchers and interface versions");
+			Show("parameter dispatcher", p.Reu.GetParameterDispatcher().GetType().FullName);
+			Show("DR dispatcher", p.Reu.GetDRDispatcher().GetType().FullName);
+			Show("signal monitoring dispatcher", p.Reu.GetSignalMonitoringDispatcher().GetType().FullName);
+			Show("IED UM dispatcher", p.Reu.GetIEDUMDispatcher().GetType().FullName);
+			Show("IED UM type data broker", p.Reu.GetIEDUMTypeDataBroker().GetType().FullName);
+			Show("parameter type data interface", p.Reu.GetSelectedInterfaceVersion(p.Function));
+			Show("parameter dispatcher interface", p.Reu.GetSelectedIPCMParameterDispatcherInterfaceVersion());
+		}
+
+		private static void Documents(Project p)
+		{
+			Console.WriteLine("11. Manuals");
+			foreach (PCMDocumentVerb verb in p.Reu.GetDocumentVerbs(p.Ied))
+				Show(verb.Caption, System.IO.Path.GetFileName(verb.Path));
+		}
+
+		private static void Protocols(Project p)
+		{
+			Console.WriteLine("12. Supported protocols");
+			foreach (PCMProtocolDefinition protocol in p.Reu.SupportedProtocols)
+				Show(protocol.Name, protocol.Priority + " " + protocol.Version + ", " + protocol.FileTransfer + ", " + protocol.ParameterAccess);
 		}
 	}
 }

@@ -12,16 +12,20 @@ namespace DRAVEVIO.PCM.ProjectDataServer
 	{
 		private Hashtable parameters = new Hashtable();
 
-		/// <summary>Adds an object's parameters from its type data, each starting at its default value.</summary>
+		/// <summary>
+		/// Adds an object's parameters from its type data, in their order, each starting at its
+		/// default value; the type data learns its parameter and so reads its conditions against
+		/// the parameters added before it.
+		/// </summary>
 		public void Load(IPCMNavigatorStructureObject nso, IParameterTypeData[] typeData)
 		{
 			foreach (IParameterTypeData data in typeData)
 			{
 				Parameter p = new Parameter(this, nso, data);
 				parameters[Key(nso, data.NativeName)] = p;
+				data.Parameter = p;
+				p.SetValue(data.DefaultValue);
 			}
-			foreach (IParameterTypeData data in typeData)
-				data.Parameter = (IParameter)parameters[Key(nso, data.NativeName)];
 		}
 
 		private static string Key(IPCMNavigatorStructureObject nso, string name)
@@ -62,7 +66,6 @@ namespace DRAVEVIO.PCM.ProjectDataServer
 				this.server = server;
 				this.owner = owner;
 				this.typeData = typeData;
-				value = typeData.DefaultValue;
 			}
 
 			public IPCMNavigatorStructureObject Owner { get { return owner; } }
