@@ -6,6 +6,7 @@ using System.Globalization;
 using DRAVEVIO.PCM.Data;
 using DRAVEVIO.PCM.Data.EnumTypes;
 using DRAVEVIO.PCM.ObjectTypes.FI;
+using DRAVEVIO.PCM.ObjectTypes.FI.REU;
 using DRAVEVIO.PCM.PCMInterfaces;
 using DRAVEVIO.PCM.PCMInterfaces.Communication;
 using DRAVEVIO.PCM.PCMInterfaces.Tools;
@@ -33,6 +34,7 @@ namespace ExampleHost
 			Dispatchers(p);
 			Documents(p);
 			Protocols(p);
+			EnumeratedValues(p);
 
 			return 0;
 		}
@@ -204,6 +206,31 @@ namespace ExampleHost
 			Console.WriteLine("12. Supported protocols");
 			foreach (PCMProtocolDefinition protocol in p.Reu.SupportedProtocols)
 				Show(protocol.Name, protocol.Priority + " " + protocol.Version + ", " + protocol.FileTransfer + ", " + protocol.ParameterAccess);
+		}
+
+		/// <summary>The item the grid's editor gives back when the user picks the item at pick.</summary>
+		public static object Choose(EnumeratedValueList list, int pick)
+		{
+			Setting setting = new Setting();
+			PropertyDescriptor property = TypeDescriptor.CreateProperty(typeof(Setting), TypeDescriptor.GetProperties(setting)["Choice"], new EnumeratedValuesAttribute(list));
+			System.Drawing.Design.UITypeEditor editor = (System.Drawing.Design.UITypeEditor)property.GetEditor(typeof(System.Drawing.Design.UITypeEditor));
+			PropertyGridContext grid = new PropertyGridContext(setting, property, pick);
+			return editor.EditValue(grid, grid, setting.Choice);
+		}
+
+		private static void EnumeratedValues(Project p)
+		{
+			Console.WriteLine("13. Enumerated values");
+			EnumeratedValueList list = new EnumeratedValueList();
+			list.Add("Off", 0);
+			list.Add("On", 1);
+			Show("by index 1", list[1].Description);
+			Show("by value 0", list[(object)0].Description);
+			Show("by value 5", list[(object)5]);
+			Show("grid shows", TypeDescriptor.GetConverter(typeof(EnumeratedValue)).ConvertToString(list[1]));
+			Show("editor, user picks item 1", ((EnumeratedValue)Choose(list, 1)).Description);
+			DynamicEnumeratedValuesAttribute revisions = new DynamicEnumeratedValuesAttribute(dso => Enum.GetNames(dso.GetPropertyValue("RevisionREU610").GetType()));
+			Show("revisions of " + p.Ied.Caption, revisions.GetValues(p.Ied.Dso));
 		}
 	}
 }
