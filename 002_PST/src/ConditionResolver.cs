@@ -213,7 +213,7 @@ namespace PST
 				{
 					// A numeric val wins over refParam. Any value that fails to parse, including
 					// null or empty, falls through to the reference parameter.
-					parameterValue2 = Convert.ToDouble(val, provider);
+					parameterValue2 = Double.Parse(val, provider);
 				}
 				catch    // Error occurs in the above conversion. Value to be tested is a parameter.
 				{
