@@ -72,6 +72,10 @@ namespace DRAVEVIO.PCM.PCMInterfaces
 
 		public DataStructureType StructureType { get { return type; } }
 
+		/// <summary>The plug-ins compare a structure with a type: ActiveStructure.Equals(DataStructureType.X).</summary>
+		public override bool Equals(object obj) { return obj is DataStructureType ? (DataStructureType)obj == type : base.Equals(obj); }
+		public override int GetHashCode() { return base.GetHashCode(); }
+
 		public void Add(PCMNavigatorStructureObject nso) { objects.Add(nso); }
 
 		public IPCMNavigatorStructureObject GetObject(IDataStructureObject dso)
