@@ -30,11 +30,11 @@ namespace REU610.Tests
 		[Fact]
 		public void VerbsDependOnProductAndStructure()
 		{
-			Assert.Equal("Generate configuration (hidden), Configuration wizard, WizardImport (hidden)", Verbs(p.Reu.GetVerbs(p.Ied)));
+			Assert.Equal("Generate configuration (hidden), Configuration wizard, WizardImport (hidden), Export configuration", Verbs(p.Reu.GetVerbs(p.Ied)));
 			Project plain = new Project("PCM600", DataStructureType.NoDefinedType, Program.FunctionID, Program.FunctionRevision);
-			Assert.Equal("Configuration wizard, WizardImport (hidden)", Verbs(plain.Reu.GetVerbs(plain.Ied)));
+			Assert.Equal("Configuration wizard, WizardImport (hidden), Export configuration", Verbs(plain.Reu.GetVerbs(plain.Ied)));
 			Project other = new Project("OtherTool", DataStructureType.PST, Program.FunctionID, Program.FunctionRevision);
-			Assert.Equal("Generate configuration", Verbs(other.Reu.GetVerbs(other.Ied)));
+			Assert.Equal("Generate configuration, Export configuration", Verbs(other.Reu.GetVerbs(other.Ied)));
 		}
 
 		[Fact]

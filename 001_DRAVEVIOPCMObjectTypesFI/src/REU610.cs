@@ -178,6 +178,11 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
 					pvc.Remove(verb);
 			}
 
+			// Every list then ends with the visible export verb.
+			PCMVerb export = new PCMVerb(resourceManager.GetString("exportConfiguration"));
+			export.Click += new PCMVerbEventHandler(this.export_Click);
+			pvc.Add(export);
+
 			return pvc;
 		}
 
