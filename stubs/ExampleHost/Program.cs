@@ -35,6 +35,7 @@ namespace ExampleHost
 			Documents(p);
 			Protocols(p);
 			EnumeratedValues(p);
+			ImportExport(p);
 
 			return 0;
 		}
