@@ -1,0 +1,89 @@
+using System.IO;
+using System.Linq;
+using System.Resources;
+using System.Xml;
+using DRAVEVIO.PCM.Data.EnumTypes;
+using DRAVEVIO.PCM.PCMInterfaces;
+using ExampleHost;
+using Xunit;
+using REU = DRAVEVIO.PCM.ObjectTypes.FI.REU610;
+
+namespace REU610.Tests
+{
+	/// <summary>Generate configuration: REU610's import and export verbs with the host's SCL tools, as job 14 runs them.</summary>
+	public class ImportTests
+	{
+		private Project p = new Project("PCM600", DataStructureType.DataObjects, Program.FunctionID, Program.FunctionRevision);
+		private string folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "REU610.ImportTests")).FullName;
+		private SCLHandler handler;
+		private static ResourceManager texts = new ResourceManager("REU610.Dyn_FIObjectTypeCommon", typeof(REU).Assembly);
+
+		public ImportTests()
+		{
+			handler = Program.AddSCLTools(p, folder);
+		}
+
+		private static string Names(IPCMNavigatorStructureObject nso)
+		{
+			return string.Join(", ", nso.GetAllNodesOnObject().Select(n => n.Caption));
+		}
+
+		private string Import(IPCMNavigatorStructureObject nso)
+		{
+			return Program.Run(p, nso, "Generate configuration");
+		}
+
+		[Fact]
+		public void ImportCreatesTheIedFromTheShippedFileAndSetsIEDType()
+		{
+			p.Ied.Dso.SetPropertyValue("IEDType", "REU610");
+			p.Ied.Dso.SetPropertyValue("SCLIedType", "");
+			Assert.Equal("", Import(p.Ied));
+			Assert.Equal(REU.REUType.REU610, p.Ied.Dso.GetPropertyValue("IEDType"));
+			Assert.Equal("REU610", p.Ied.Dso.GetPropertyValue("SCLIedType"));
+			IPCMNavigatorStructureObject ld = p.Ied.GetAllNodesOnObject().Last();
+			Assert.Equal("LD0: LLN0, LPHD1, PHLPTOC1", ld.Caption + ": " + Names(ld));
+			Assert.Equal("PTOC", ld.GetAllNodesOnObject()[2].Dso.GetPropertyValue("lnClass"));
+
+			IPCMNavigatorStructureObject templates = Program.Templates(p);
+			Assert.Equal("", Import(templates));
+			Assert.Equal("LLN0_1, LPHD_1, PTOC_1", Names(templates));
+			Assert.Equal("PTOC", templates.GetAllNodesOnObject()[2].Dso.GetPropertyValue("lnClass"));
+			Assert.Equal("Update, UseSCLNames, DontImportUnknown, only file treatment", handler.Options.ToString());
+		}
+
+		[Fact]
+		public void ExportWritesTheIedAsAnSclFile()
+		{
+			Import(p.Ied);
+			Assert.Equal("", Program.Run(p, p.Ied, "Export configuration"));
+			XmlDocument doc = new XmlDocument();
+			doc.Load(Path.Combine(folder, "REU610 1.cid"));
+			XmlElement ied = doc.DocumentElement["IED"];
+			Assert.Equal("REU610 1/REU610", ied.GetAttribute("name") + "/" + ied.GetAttribute("type"));
+			XmlElement ld = (XmlElement)ied.GetElementsByTagName("LDevice")[1];
+			Assert.Equal("LD0", ld.GetAttribute("inst"));
+			Assert.Equal("LLN0 LPHD PTOC", string.Join(" ", ld.ChildNodes.Cast<XmlElement>().Select(e => e.GetAttribute("lnClass"))));
+		}
+
+		[Fact]
+		public void FileWithoutIedNameIsReported()
+		{
+			Program.WriteCid("NoName", "");
+			p.Ied.Dso.SetPropertyValue("ProtocolName", "NoName");
+			Assert.Contains(texts.GetString("iedNameEmpty"), Import(p.Ied));
+			Assert.Equal(Program.FunctionID, Names(p.Ied));
+		}
+
+		[Fact]
+		public void MissingToolsAreReported()
+		{
+			p.Kernel.Tools.Remove("SCLImport");
+			p.Kernel.Tools.Remove("SCLHandler");
+			Assert.Equal(texts.GetString("import") + ": " + texts.GetString("operationWasCanceled") + " " + texts.GetString("sclImportToolNotFound"), Import(p.Ied));
+			Assert.Contains(texts.GetString("sclHandlerNotFound"), Program.Run(p, p.Ied, "Export configuration"));
+			Assert.Contains(texts.GetString("sclHandlerNotFound"), Import(Program.Templates(p)));
+			Assert.Equal(Program.FunctionID, Names(p.Ied));
+		}
+	}
+}
