@@ -143,8 +143,8 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
 
 			// Product ID decides the result. For the two IDs checked below, the list holds a
 			// hidden generate verb, a visible wizard verb and a hidden WizardImport verb; in a
-			// NoDefinedType structure the generate verb is then removed, leaving two verbs. Any
-			// other product gets only the visible generate verb.
+			// NoDefinedType structure the generate verb is then removed. Any other product gets the
+			// visible generate verb. Every list ends with the visible export verb.
 			PCMVerbCollection pvc = new PCMVerbCollection();
 			PCMVerb verb = new PCMVerb(resourceManager.GetString("generateConfiguration"));
 			verb.Click += new PCMVerbEventHandler(this.import_Click);

@@ -49,7 +49,6 @@ namespace ExampleHost
 		/// <summary>The IED's node in the data type template structure, which becomes the active one.</summary>
 		public static PCMNavigatorStructureObject Templates(Project p)
 		{
-			((DataStructureObject)p.Ied.Dso).DataStructureTypeCollection.Add(DataStructureType.DataObjects);
 			p.Kernel.PCMNavigator.Active = DataStructureType.DataTypeTemplates;
 			return new PCMNavigatorStructureObject(p.Kernel, DataStructureType.DataTypeTemplates, p.Ied.Caption, p.Ied.Dso, p.Reu);
 		}

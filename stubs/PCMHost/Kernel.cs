@@ -72,10 +72,6 @@ namespace DRAVEVIO.PCM.PCMInterfaces
 
 		public DataStructureType StructureType { get { return type; } }
 
-		/// <summary>The plug-ins compare a structure with a type: ActiveStructure.Equals(DataStructureType.X).</summary>
-		public override bool Equals(object obj) { return obj is DataStructureType ? (DataStructureType)obj == type : base.Equals(obj); }
-		public override int GetHashCode() { return base.GetHashCode(); }
-
 		public void Add(PCMNavigatorStructureObject nso) { objects.Add(nso); }
 
 		public IPCMNavigatorStructureObject GetObject(IDataStructureObject dso)
@@ -115,6 +111,10 @@ namespace DRAVEVIO.PCM.PCMInterfaces
 			this.objectType = objectType;
 			Name = name;
 			structure.Add(this);
+			// The data object takes part in each structure that shows it.
+			DataStructureObject data = dso as DataStructureObject;
+			if (data != null && !data.DataStructureTypeCollection.Contains(structureType))
+				data.DataStructureTypeCollection.Add(structureType);
 		}
 
 		/// <summary>Creates a child of this node in the same structure.</summary>
