@@ -34,6 +34,17 @@ namespace REU610.Tests
 		}
 
 		[Fact]
+		public void WizardVerbFinishAndHiddenWizardImportRunTheImport()
+		{
+			DRAVEVIO.PCM.PCMConfigurationWizard.PCMConfigurationWizard.AutoFinish = true;
+			Assert.Equal("", Program.Run(p, p.Ied, "Configuration wizard"));
+			Assert.Equal("PHLPTOC, LD0", Names(p.Ied));
+			p.Kernel.Tools.Remove("SCLImport");
+			Assert.EndsWith(texts.GetString("sclImportToolNotFound"), Program.Run(p, p.Ied, "WizardImport"));
+			Assert.IsType<DRAVEVIO.FI.ConfigurationWizardAvanti.ConfigurationWizardAvanti>(p.Reu.GetConfigurationWizard());
+		}
+
+		[Fact]
 		public void ImportCreatesTheIedFromTheShippedFileAndSetsIEDType()
 		{
 			p.Ied.Dso.SetPropertyValue("IEDType", "REU610");

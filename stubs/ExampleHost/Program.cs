@@ -31,6 +31,7 @@ namespace ExampleHost
 			Menu(p);
 			LNs(p);
 			Descriptions(p);
+			Wizard(p);
 			Dispatchers(p);
 			Documents(p);
 			Protocols(p);
@@ -70,6 +71,22 @@ namespace ExampleHost
 			Console.WriteLine("2. Verbs");
 			foreach (PCMVerb verb in p.Reu.GetVerbs(p.Ied))
 				Show("verb " + verb.Caption, verb.Visible ? "visible" : "hidden");
+			Project objects = new Project("PCM600", DataStructureType.DataObjects, FunctionID, FunctionRevision);
+			AddSCLTools(objects, System.IO.Path.GetTempPath());
+			Show("WizardImport runs the import", Run(objects, objects.Ied, "WizardImport") + objects.Ied.GetAllNodesOnObject().Length + " children");
+			Show("import outside the data object structure", Run(p, p.Ied, "Generate configuration"));
+		}
+
+		private static void Wizard(Project p)
+		{
+			Console.WriteLine("9. Configuration wizard");
+			Show("wizard", p.Reu.GetConfigurationWizard().GetType().FullName);
+			Project objects = new Project("PCM600", DataStructureType.DataObjects, FunctionID, FunctionRevision);
+			AddSCLTools(objects, System.IO.Path.GetTempPath());
+			DRAVEVIO.PCM.PCMConfigurationWizard.PCMConfigurationWizard.AutoFinish = true;
+			Show("wizard verb, Finish imports", Run(objects, objects.Ied, "Configuration wizard") + objects.Ied.GetAllNodesOnObject().Length + " children");
+			objects.Reu.ImportConfigurationFromWizard(objects.Ied, new string[0], "");
+			Show("ImportConfigurationFromWizard again", objects.Ied.GetAllNodesOnObject().Length + " children");
 		}
 
 		private static void Parents(Project p)
