@@ -86,6 +86,8 @@ namespace REU610.Tests
 			Assert.Equal(ParameterType.NUMERIC, start.Type);
 			Assert.Equal(new[] { 0.1, 5, 0.01 }, new[] { start.MinimumValue, start.MaximumValue, start.Step });
 			Assert.Equal("xIn", start.Unit);
+			Assert.Equal("1", start.OwnerSettingGroup);
+			Assert.Equal("ms", parameters[2].Unit);
 			Assert.Equal(IEDAccess.READWRITE, start.Access[0].Access);
 			Assert.Equal("Setting group 2", parameters[3].ValueChoice[1].Description);
 			server.SetValue(p.Function, "Operation", "0");
