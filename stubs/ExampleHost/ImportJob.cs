@@ -24,6 +24,14 @@ namespace ExampleHost
 			return (SCLHandler)(p.Kernel.Tools["SCLHandler"] = new SCLHandler { Folder = exportFolder });
 		}
 
+		/// <summary>A project of its own in the data object structure, where the import works, with the SCL tools.</summary>
+		private static Project WithSCLTools()
+		{
+			Project p = new Project("PCM600", DataStructureType.DataObjects, FunctionID, FunctionRevision);
+			AddSCLTools(p, Path.GetTempPath());
+			return p;
+		}
+
 		/// <summary>Picks the node's verb with that caption; returns "caption: text" of the message boxes shown.</summary>
 		public static string Run(Project p, IPCMNavigatorStructureObject nso, string verbCaption)
 		{
@@ -63,12 +71,11 @@ namespace ExampleHost
 			doc.Save(Directory.CreateDirectory(folder + protocol).FullName + "/REU610_C.cid");
 		}
 
-		/// <summary>Builds a project of its own: the import works in the data object structure.</summary>
-		private static void ImportExport(Project pst)
+		private static void ImportExport()
 		{
 			Console.WriteLine("14. Generate configuration: SCL import and export (messages after the colon)");
-			Project p = new Project("PCM600", DataStructureType.DataObjects, FunctionID, FunctionRevision);
-			SCLHandler handler = AddSCLTools(p, Path.GetTempPath());
+			Project p = WithSCLTools();
+			SCLHandler handler = (SCLHandler)p.Kernel.Tools["SCLHandler"];
 			p.Ied.Dso.SetPropertyValue("SCLIedType", "");
 			p.Ied.Dso.SetPropertyValue("IEDType", "REU610");
 			Show("import into " + p.Ied.Caption, Run(p, p.Ied, "Generate configuration"));

@@ -36,7 +36,7 @@ namespace ExampleHost
 			Documents(p);
 			Protocols(p);
 			EnumeratedValues(p);
-			ImportExport(p);
+			ImportExport();
 
 			return 0;
 		}
@@ -71,8 +71,7 @@ namespace ExampleHost
 			Console.WriteLine("2. Verbs");
 			foreach (PCMVerb verb in p.Reu.GetVerbs(p.Ied))
 				Show("verb " + verb.Caption, verb.Visible ? "visible" : "hidden");
-			Project objects = new Project("PCM600", DataStructureType.DataObjects, FunctionID, FunctionRevision);
-			AddSCLTools(objects, System.IO.Path.GetTempPath());
+			Project objects = WithSCLTools();
 			Show("WizardImport runs the import", Run(objects, objects.Ied, "WizardImport") + objects.Ied.GetAllNodesOnObject().Length + " children");
 			Show("import outside the data object structure", Run(p, p.Ied, "Generate configuration"));
 		}
@@ -81,8 +80,7 @@ namespace ExampleHost
 		{
 			Console.WriteLine("9. Configuration wizard");
 			Show("wizard", p.Reu.GetConfigurationWizard().GetType().FullName);
-			Project objects = new Project("PCM600", DataStructureType.DataObjects, FunctionID, FunctionRevision);
-			AddSCLTools(objects, System.IO.Path.GetTempPath());
+			Project objects = WithSCLTools();
 			DRAVEVIO.PCM.PCMConfigurationWizard.PCMConfigurationWizard.AutoFinish = true;
 			Show("wizard verb, Finish imports", Run(objects, objects.Ied, "Configuration wizard") + objects.Ied.GetAllNodesOnObject().Length + " children");
 			objects.Reu.ImportConfigurationFromWizard(objects.Ied, new string[0], "");
