@@ -408,10 +408,13 @@ namespace PST
 						node.Add("ChildNodes", childNode);
 						this.complexConditionTable.Add(stackval, node);
 
-						// Recurses into the inner XML. ReadInnerXml moves the reader past this
-						// element's end tag, so its children are not visited twice by the outer
-						// loop.
-						BuildComplexConditionTable(nso,condTree.ReadInnerXml());
+						// Recurses into the inner XML. Reading it through a subtree reader leaves
+						// the reader on this element's end tag, so its children are not visited
+						// twice by the outer loop and the next sibling is not skipped.
+						XmlReader inner = condTree.ReadSubtree();
+						inner.Read();
+						BuildComplexConditionTable(nso,inner.ReadInnerXml());
+						inner.Close();
 
 						// Increase condition evaluated counter
 						condsDone++;
@@ -615,12 +618,9 @@ namespace PST
 				}
 				else
 				{
-					foreach(IPCMNavigatorStructureObject subSubNso in subNso.GetAllNodesOnObject())
-					{
-						parameter1 = GetDepencyParameter(subSubNso,paramName);
-						if (parameter1 != null)
-							return parameter1;
-					}
+					parameter1 = GetDepencyParameter(subNso,paramName);
+					if (parameter1 != null)
+						return parameter1;
 				}
 			}
 			return null;

@@ -153,7 +153,7 @@ namespace PST
                                         if (descNode != null && descNode.HasChildNodes)
                                         {
                                             descNode = GetFirstNonCommentChildNode(descNode);
-											if (descNode.HasChildNodes)
+											if (descNode != null && descNode.HasChildNodes)
 											{
 												xnFunction	= GetFirstNonCommentChildNode(xnChildNode);
 												if (resourceManager != null && resourceManager.GetString(xnFunction.Attributes["id"].Value) != null)
@@ -295,8 +295,9 @@ namespace PST
 			menu.Caption		= menuDescID;	// root level caption is added from FUNCTION's commonSA:Node
 											// if in case using resourceManager
 
-			//Create the menu tree with the found function node
-			MenuBuilderForSCL(xnFunction, menu, resourceManager);
+			//Create the menu tree with the found function node; without one the menu stays empty
+			if (xnFunction != null)
+				MenuBuilderForSCL(xnFunction, menu, resourceManager);
 			xnFunction = null;
 
 			//if function group is used
@@ -397,8 +398,7 @@ namespace PST
 		/// <param name="node">parent node</param>
 		private XmlNode GetFirstNonCommentChildNode(XmlNode node)	
 		{
-			// Returns null when the node has no children or only comments; callers at the nested
-			// label steps dereference the result without checking.
+			// Returns null when the node has no children or only comments.
 			foreach (XmlNode childNode in node)
 			{
 				if (childNode.NodeType == XmlNodeType.Comment)

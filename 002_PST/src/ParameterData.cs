@@ -78,8 +78,8 @@ namespace PST
 				// lack that context.
 				parameterReader = new ParameterReader(cases, paramData, parameter.Owner, iParameterDataServer, isEditedParameter, resourceManager);
 
-				// Each dependency subscribes once per assignment; assigning Parameter again adds
-				// further handlers without removing the earlier ones.
+				// Each dependency subscribes once; assigning Parameter again first removes the
+				// handler it added before. A dependency that cannot be found is not subscribed to.
 				if (parameterReader.DependentParameters().Count!= 0)
 				{
 				
@@ -101,16 +101,20 @@ namespace PST
 								// to every function under the enclosing IED or unit.
 								iEditedParameter = (IEditedParameter)GetDepencyEditedParameter(GetParentIEDNso(parameter.Owner), (string) key);
 							}
+							if (iEditedParameter == null)
+								continue;
 							
 							
 								// A dependency tagged VALUE refreshes on value changes; any other
 								// tag refreshes on changes to its type data.
 								if (String.Compare(type, "VALUE", true) == 0)
 								{	
+									iEditedParameter.editedParameterChanged -= new EditedParameterEventHandler(DependentParameterValueChanged);
 									iEditedParameter.editedParameterChanged += new EditedParameterEventHandler(DependentParameterValueChanged);
 								}
 								else
 								{
+									iEditedParameter.TypeData.typeDataChanged -= new TypeDataEventHandler(DependentParameterTypeDataChanged);
 									iEditedParameter.TypeData.typeDataChanged += new TypeDataEventHandler(DependentParameterTypeDataChanged);
 								}
 						}
@@ -125,27 +129,24 @@ namespace PST
 							{
 								iParameter = GetDepencyParameter(GetParentIEDNso(parameter.Owner), (string) key);
 							}
+							if (iParameter == null)
+								continue;
 							
 							
 								if (String.Compare(type, "VALUE", true) == 0)
 								{
+									iParameter.parameterChanged -= new ParameterEventHandler(DependentParameterValueChanged);
 									iParameter.parameterChanged += new ParameterEventHandler(DependentParameterValueChanged);
 								}
 								else
 								{
+										iParameter.TypeData.typeDataChanged -= new TypeDataEventHandler(DependentParameterTypeDataChanged);
 										iParameter.TypeData.typeDataChanged += new TypeDataEventHandler(DependentParameterTypeDataChanged);
 								}
 							
 							
 						}
 					}
-				}
-				else
-				{
-					// With no dependencies the reader is never rebuilt, so the XML and resource
-					// manager are released; later rebuilds rely on them still being set.
-					paramData = null;
-					resourceManager = null;
 				}
 					
 			}
@@ -548,6 +549,8 @@ namespace PST
 			GetDepencyEditedParameter(IPCMNavigatorStructureObject funcNso, string paramName)
 		{
 			IEditedParameter p = null;
+			if (funcNso == null)
+				return null;
 			if (funcNso.Dso.DataStructureObjectType == DataStructureObjectType.CTRFUNCTION)
 			{
 				try
@@ -575,6 +578,8 @@ namespace PST
 		private IParameter GetDepencyParameter(IPCMNavigatorStructureObject funcNso, string paramName)
 		{
 			IParameter p = null;
+			if (funcNso == null)
+				return null;
 			IPCMNavigatorStructureObject [] nSOs = funcNso.GetAllNodesOnObject();
 			foreach (IPCMNavigatorStructureObject nSO in nSOs)
 			{
@@ -590,13 +595,9 @@ namespace PST
 				}
 				else
 				{
-					IPCMNavigatorStructureObject [] subNSOs = nSO.GetAllNodesOnObject();
-					foreach (IPCMNavigatorStructureObject subNSO in subNSOs)
-					{
-						p = GetDepencyParameter(subNSO, paramName);
-						if (p != null)
-							return p;		
-					}
+					p = GetDepencyParameter(nSO, paramName);
+					if (p != null)
+						return p;		
 				}
 				
 			}

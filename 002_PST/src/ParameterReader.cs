@@ -125,8 +125,8 @@ namespace PST
                                     }
                                 case "commonSA:Access":
                                     {
-                                        // Attributes are read before getXMLValue because
-                                        // ReadInnerXml moves the reader past the element, and its
+                                        // Attributes are read before getXMLValue because it
+                                        // moves the reader to the element's end tag, and its
                                         // attributes can no longer be read after that.
                                         if (getXMLAttribute(reader, "category") != null)
                                         {
@@ -490,11 +490,11 @@ namespace PST
 											}
 											else
 											{
-											  	// For a "node" condition, ReadInnerXml hands the
+											  	// For a "node" condition, getXMLValue hands the
 											  	// condition's content to the resolver and moves the
 											  	// reader past that content. A non-numeric childCount
 											  	// throws here.
-											  	checkIsTrue = new ConditionResolver(nso, Int32.Parse(getXMLAttribute(reader,"childCount")), getXMLAttribute(reader,"index"), getXMLAttribute(reader,"operator"), reader.ReadInnerXml(), this.parameterDataServer, this.accountEditedParameters);
+											  	checkIsTrue = new ConditionResolver(nso, Int32.Parse(getXMLAttribute(reader,"childCount")), getXMLAttribute(reader,"index"), getXMLAttribute(reader,"operator"), getXMLValue(reader), this.parameterDataServer, this.accountEditedParameters);
 											}
 										}
 										catch (Exception exp)
@@ -1036,8 +1036,13 @@ namespace PST
 
         private string getXMLValue(XmlReader xReader)
         {
-            // ReadInnerXml consumes the whole element, so the next Read returns the node after it.
-            return xReader.ReadInnerXml();
+            // The content is read through a subtree reader, which leaves xReader on the element's
+            // end tag, so the next Read returns the node after it.
+            XmlReader inner = xReader.ReadSubtree();
+            inner.Read();
+            string value = inner.ReadInnerXml();
+            inner.Close();
+            return value;
         }
 
         private string getXMLAttribute(XmlReader xReader, string attributeName)
