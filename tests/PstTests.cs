@@ -1,7 +1,9 @@
 using System;
 using System.Linq;
 using System.Xml;
+using DRAVEVIO.PCM.Data;
 using DRAVEVIO.PCM.Data.EnumTypes;
+using DRAVEVIO.PCM.PCMInterfaces;
 using DRAVEVIO.PCM.PCMInterfaces.Data.ParameterDataServer;
 using DRAVEVIO.PCM.ProjectDataServer;
 using ExampleHost;
@@ -52,6 +54,46 @@ namespace REU610.Tests
 			Assert.True(Leaf("<", "", "OperateDelay", "max"));
 			Assert.True(Leaf("==", "x", "OperateDelay", null));
 			Assert.False(new ConditionResolver(p.Function, "NoSuchParameter", "==", "0", null, null, server, true).IsConditionTrue());
+			PCMNavigatorStructureObject function;
+			Assert.True(new ConditionResolver(UnitWithNestedMode(DataStructureObjectType.IedRevision, out function), "Mode", "==", "1", null, null, server, false).IsConditionTrue());
+		}
+
+		/// <summary>A unit of the given type whose function, under a non-function node, holds Mode = 1.</summary>
+		private PCMNavigatorStructureObject UnitWithNestedMode(DataStructureObjectType type, out PCMNavigatorStructureObject function)
+		{
+			PCMNavigatorStructureObject unit = new PCMNavigatorStructureObject(p.Kernel, DataStructureType.PST, "Unit", new DataStructureObject(type), new PCMPlainObjectType("Unit", type));
+			function = unit.AddChild("Group", new DataStructureObject(DataStructureObjectType.LN), new PCMPlainObjectType("Group", DataStructureObjectType.LN))
+				.AddChild("F2", new DataStructureObject(DataStructureObjectType.Function), new PCMPlainObjectType("Function", DataStructureObjectType.Function));
+			server.Load(function, new IParameterTypeData[] { Read(null, "<commonSA:AttributeName>Mode</commonSA:AttributeName><commonSA:Value>1</commonSA:Value>") });
+			return unit;
+		}
+
+		/// <summary>A parameter that is not an edited one.</summary>
+		private class PlainParameter : IParameter
+		{
+			public event ParameterEventHandler parameterChanged { add { } remove { } }
+			public IPCMNavigatorStructureObject Owner { get; set; }
+			public IParameterDataServer ParameterDataServer { get; set; }
+			public IParameterTypeData TypeData { get { return null; } }
+			public object GetValue() { return null; }
+		}
+
+		[Fact]
+		public void TypeDataFollowsADependencyUnderANonFunctionNodeAndTakesANewParameter()
+		{
+			PCMNavigatorStructureObject function;
+			PCMNavigatorStructureObject ied = UnitWithNestedMode(DataStructureObjectType.Device, out function);
+			ParameterData data = Read("1", "<commonSA:Case><commonSA:Condition type=\"leaf\" parameter=\"Mode\" operator=\"==\" value=\"1\"/></commonSA:Case>");
+			data.Parameter = new PlainParameter { Owner = ied, ParameterDataServer = server };
+			string changedBy = null;
+			data.typeDataChanged += (typeData, by) => changedBy = by;
+			server.SetValue(function, "Mode", "0");
+			Assert.Equal("Mode", changedBy);
+
+			ParameterData plain = Read(null, "<commonSA:Values type=\"Numerical\"/>");
+			plain.Parameter = data.Parameter;
+			plain.Parameter = data.Parameter;
+			Assert.Equal(ParameterType.NUMERIC, plain.Type);
 		}
 
 		private bool Node(string oper, int childCount, string children)
@@ -142,6 +184,7 @@ namespace REU610.Tests
 			Assert.Equal("F", function.Name);
 			Assert.Same(function, function.Menus[0].Parent);
 			Assert.Equal(new[] { "P1", null, null }, function.Menus.Select(m => m.LinkedParameter));
+			Assert.Empty(Menu("<commonSA:Object type=\"FUNCTIONGROUP\"><commonSA:Name>F</commonSA:Name></commonSA:Object>").Menus);
 		}
 	}
 }
