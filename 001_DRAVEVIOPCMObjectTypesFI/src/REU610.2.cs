@@ -725,9 +725,10 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
                         // Streams the XML and turns every start or empty commonSA:Parameter
                         // element into a ParameterData, built from its cases attribute and its
                         // inner XML. The match is on the literal prefix, not the namespace URI.
-                        // ReadInnerXml moves the reader past the element's content.
+                        // ReadInnerXml moves the reader past the element's content, onto the
+                        // next node, which the inner loop takes when it is another Parameter.
                         while (reader.Read())
-                            if (reader.Prefix.Equals("commonSA") && reader.LocalName.Equals("Parameter") && reader.NodeType != XmlNodeType.EndElement)
+                            while (reader.Prefix.Equals("commonSA") && reader.LocalName.Equals("Parameter") && reader.NodeType != XmlNodeType.EndElement)
                                 retVal.Add(new PST.ParameterData(reader.GetAttribute("cases"), reader.ReadInnerXml(), rm));
                         // The reader is closed only on this path. An XML file with no matching
                         // elements gives an empty array, not null.
@@ -1069,7 +1070,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
 
                     while (reader.Read())
                     {
-                        if (reader.Prefix.Equals("commonSA") && reader.LocalName.Equals("Parameter") && reader.NodeType != XmlNodeType.EndElement)
+                        while (reader.Prefix.Equals("commonSA") && reader.LocalName.Equals("Parameter") && reader.NodeType != XmlNodeType.EndElement)
                             retVal.Add(new PST.ParameterData(reader.GetAttribute("cases"), reader.ReadInnerXml(), rm, nso));
                     }
                     rm = null;
@@ -1311,12 +1312,14 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
                     for (int i = 0; i < resourceFiles.Length; ++i)
                     {
                         string file = resourceFiles[i];
-                        IResourceReader reader = new ResourceReader(file);
-                        IDictionaryEnumerator entries = reader.GetEnumerator();
-                        while (entries.MoveNext())
+                        using (IResourceReader reader = new ResourceReader(file))
                         {
-                            if (!langHash.Contains(entries.Key))
-                                langHash.Add(entries.Key, entries.Value);
+                            IDictionaryEnumerator entries = reader.GetEnumerator();
+                            while (entries.MoveNext())
+                            {
+                                if (!langHash.Contains(entries.Key))
+                                    langHash.Add(entries.Key, entries.Value);
+                            }
                         }
                     }
                 }
@@ -1577,7 +1580,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
 
                     while (reader.Read())
                     {
-                        if (reader.Prefix.Equals("commonSA") && reader.LocalName.Equals("Parameter") && reader.NodeType != XmlNodeType.EndElement)
+                        while (reader.Prefix.Equals("commonSA") && reader.LocalName.Equals("Parameter") && reader.NodeType != XmlNodeType.EndElement)
                             retVal.Add(new PST.ParameterData(reader.GetAttribute("cases"), reader.ReadInnerXml(), rm, nso));
                     }
                     // An XML file with no matching elements gives an empty array rather than null.

@@ -872,8 +872,9 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
 				{
 					// The prefix is compared as text, not as a namespace URI, so the description
 					// file must use exactly the commonSA prefix. End tags are skipped so that each
-					// element is taken once.
-					if( xtr.Prefix.Equals("commonSA") && xtr.LocalName.Equals("Parameter") && xtr.NodeType != XmlNodeType.EndElement)
+					// element is taken once; ReadInnerXml leaves the reader on the next node, which
+					// the inner loop takes when it is another Parameter.
+					while( xtr.Prefix.Equals("commonSA") && xtr.LocalName.Equals("Parameter") && xtr.NodeType != XmlNodeType.EndElement)
 						ar.Add(new PST.ParameterData(xtr.GetAttribute("cases"), xtr.ReadInnerXml(), rs));
 				}
 
@@ -1378,7 +1379,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
 
 				while(xtr.Read())
 				{
-					if( xtr.Prefix.Equals("commonSA") && xtr.LocalName.Equals("Parameter") && xtr.NodeType != XmlNodeType.EndElement)
+					while( xtr.Prefix.Equals("commonSA") && xtr.LocalName.Equals("Parameter") && xtr.NodeType != XmlNodeType.EndElement)
 						ar.Add(new PST.ParameterData(xtr.GetAttribute("cases"), xtr.ReadInnerXml(), null, nso));
 				}		
 				
@@ -1463,12 +1464,14 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
 					for (int i=0;i<files.Length;i++)
 					{
 						fileName = files[i];
-						ResourceReader res = new ResourceReader(fileName);						
-						IDictionaryEnumerator id  = res.GetEnumerator();
-						while (id.MoveNext()) 
-						{                     
-							if(!ht.Contains(id.Key))
-								ht.Add(id.Key, id.Value);
+						using (ResourceReader res = new ResourceReader(fileName))
+						{
+							IDictionaryEnumerator id  = res.GetEnumerator();
+							while (id.MoveNext()) 
+							{                     
+								if(!ht.Contains(id.Key))
+									ht.Add(id.Key, id.Value);
+							}
 						}
 					}						
 				}
@@ -1911,7 +1914,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
 
 				while(xtr.Read())
 				{
-					if( xtr.Prefix.Equals("commonSA") && xtr.LocalName.Equals("Parameter") && xtr.NodeType != XmlNodeType.EndElement)
+					while( xtr.Prefix.Equals("commonSA") && xtr.LocalName.Equals("Parameter") && xtr.NodeType != XmlNodeType.EndElement)
 						ar.Add(new PST.ParameterData(xtr.GetAttribute("cases"), xtr.ReadInnerXml(), rs, nso));
 				}			
 

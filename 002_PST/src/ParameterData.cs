@@ -221,7 +221,7 @@ namespace PST
 					return val;
 				else
 				{
-					switch (parameterReader.Type().ToUpper())
+					switch (parameterReader.Type().ToUpperInvariant())
 					{
 						case "STRING":
 							return "";
@@ -240,7 +240,7 @@ namespace PST
 			{
 				ParameterType retval = ParameterType.STRING;
 				// An unrecognised type string throws rather than falling back to STRING.
-				switch (parameterReader.Type().ToUpper())
+				switch (parameterReader.Type().ToUpperInvariant())
 				{
 					case "NUMERICAL":
 						retval = ParameterType.NUMERIC;
@@ -296,7 +296,7 @@ namespace PST
 				{
 					if (parameterReader.Access()[i, 1] != null)
 					{
-						switch (parameterReader.Access()[i, 1].ToUpper())
+						switch (parameterReader.Access()[i, 1].ToUpperInvariant())
 						{
 							case "BASIC":
 								cats.Remove(ParameterCategory.BASIC);
@@ -319,7 +319,7 @@ namespace PST
 				{
 					if (parameterReader.Access()[x, 0] != null)
 					{
-						switch (parameterReader.Access()[x, 0].ToUpper())
+						switch (parameterReader.Access()[x, 0].ToUpperInvariant())
 						{
 							case "WRITE":
 								rw = IEDAccess.WRITE;
@@ -340,7 +340,7 @@ namespace PST
 
 					if (parameterReader.Access()[x, 1] != null)
 					{
-						switch (parameterReader.Access()[x, 1].ToUpper())
+						switch (parameterReader.Access()[x, 1].ToUpperInvariant())
 						{
 							case "BASIC":
 								category = ParameterCategory.BASIC;
@@ -369,7 +369,7 @@ namespace PST
 
 					if (parameterReader.Access()[x, 2] != null)
 					{
-						switch (parameterReader.Access()[x, 2].ToUpper())
+						switch (parameterReader.Access()[x, 2].ToUpperInvariant())
 						{
 							case "TRUE":
 								hot = true;

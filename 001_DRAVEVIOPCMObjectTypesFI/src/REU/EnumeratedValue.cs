@@ -167,7 +167,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.REU
 
 		public override string ToString()
 		{
-			return Value.ToString();
+			return Convert.ToString(Value);
 		}
 
 	}

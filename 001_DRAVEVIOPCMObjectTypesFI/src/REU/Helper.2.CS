@@ -28,7 +28,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.REU
 			while(exception != null)
 			{
 				if (innerExceptionText.Equals("") && !exception.Message.Equals(""))
-					innerExceptionText = exception.Message + "\n";
+					innerExceptionText = exception.Message;
 				else if (!exception.Message.Equals(""))
 					innerExceptionText += "\n" + exception.Message;
 				exception = exception.InnerException;

@@ -14,7 +14,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.REU
 			while(exception!=null)
 			{
 				if(text.Equals("") && !exception.Message.Equals(""))
-					text=exception.Message+"\n";
+					text=exception.Message;
 				else if(!exception.Message.Equals(""))
 					text+="\n"+exception.Message;
 				exception=exception.InnerException;

@@ -77,7 +77,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.REU
 
                 if (openDlg.ShowDialog() == DialogResult.OK)
                 {
-                    if (!Path.GetExtension(openDlg.FileName).ToUpper().Equals(".CID"))
+                    if (!Path.GetExtension(openDlg.FileName).ToUpperInvariant().Equals(".CID"))
                     {
                         MessageBox.Show(resourceManager.GetString("selectedFileNotValid") + "\n\n" + openDlg.FileName,
                             resourceManager.GetString("import"), MessageBoxButtons.OK, MessageBoxIcon.Error);
@@ -310,7 +310,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.REU
 				foreach (string enumValue in Enum.GetNames(typeof(REU610.REUType))) 
 				{   
 					// Try compare IEDConfig file value against enum string
-					if (enumValue.ToUpper().Equals(sclIedType.ToString().ToUpper()))
+					if (enumValue.ToUpper().Equals(Convert.ToString(sclIedType).ToUpper()))
 					{
 						// ok
 						iedType = Enum.Parse(typeof(REU610.REUType), enumValue, true);
@@ -325,7 +325,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.REU
 				}
 				else
 				{
-					new PCMToolException(resourceManager.GetString("sclIedTypeNotValid") + ": " + sclIedType.ToString(), Category.Engineering);
+					new PCMToolException(resourceManager.GetString("sclIedTypeNotValid") + ": " + Convert.ToString(sclIedType), Category.Engineering);
 				}
 			}
 			return b_OK;

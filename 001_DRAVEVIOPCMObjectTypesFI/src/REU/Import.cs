@@ -98,7 +98,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.REU
 				{
 					// A typed file name can bypass the dialog filter, so the extension is checked
 					// again. Upper-casing it lets both .cid and .CID through.
-					if(System.IO.Path.GetExtension(openDlg.FileName).ToUpper().Equals(".CID"))
+					if(System.IO.Path.GetExtension(openDlg.FileName).ToUpperInvariant().Equals(".CID"))
 					{
 						string strIEDName = "";
 						// Hole den IED-Namen aus der SCL-Datei
@@ -358,12 +358,13 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.REU
 				object reuType = null;
 				bool reuTypeFound = false;
 				// The IED type is matched case-insensitively against the names of REUType, and the
-				// first match is used. For example, "abc" would select a member named ABC.
+				// first match is used. For example, "abc" would select a member named ABC. A
+				// missing type reads as "", which matches none.
 				string[] iedTypes = System.Enum.GetNames(typeof(REU610.REUType));
 				for(int i=0;i<iedTypes.Length;i++)
 				{
 					string chkType = iedTypes[i];
-					if(chkType.ToUpper().Equals(iedType.ToString().ToUpper()))
+					if(chkType.ToUpper().Equals(Convert.ToString(iedType).ToUpper()))
 					{
 						reuType = REU610.REUType.Parse(typeof(REU610.REUType),chkType,true);
 						reuTypeFound = true;
@@ -379,7 +380,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.REU
 				{
 					// When no member matches, IEDType stays as it was and the method still returns
 					// true.
-					new DRAVEVIO.PCM.Utility.Exceptions.PCMToolException(resourceManager.GetString("sclIedTypeNotValid")+ ": " + iedType.ToString(), DRAVEVIO.PCM.Utility.Logging.Category.Fatal);
+					new DRAVEVIO.PCM.Utility.Exceptions.PCMToolException(resourceManager.GetString("sclIedTypeNotValid")+ ": " + Convert.ToString(iedType), DRAVEVIO.PCM.Utility.Logging.Category.Fatal);
 				}
 			}
 			return importSuccesfull;

@@ -50,8 +50,8 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.REU
 		override public string ToString()
 		{
 			// Returns the text of Value, not Description, so the value is what appears as the
-			// item's text; a null Value throws here.
-			return this.Value.ToString();
+			// item's text; a null Value gives "".
+			return Convert.ToString(this.Value);
 		}
 	}
 
