@@ -2,8 +2,10 @@ using System.IO;
 using System.Linq;
 using System.Resources;
 using System.Xml;
+using DRAVEVIO.PCM.Data;
 using DRAVEVIO.PCM.Data.EnumTypes;
 using DRAVEVIO.PCM.PCMInterfaces;
+using DRAVEVIO.PCM.Utility.Logging;
 using ExampleHost;
 using Xunit;
 using REU = DRAVEVIO.PCM.ObjectTypes.FI.REU610;
@@ -84,6 +86,27 @@ namespace REU610.Tests
 			p.Ied.Dso.SetPropertyValue("ProtocolName", "NoName");
 			Assert.Contains(texts.GetString("iedNameEmpty"), Import(p.Ied));
 			Assert.Equal(Program.FunctionID, Names(p.Ied));
+		}
+
+		[Fact]
+		public void FileWithoutIedTypeIsReported()
+		{
+			Program.WriteCid("NoType", "REU610 2");
+			string file = Path.GetDirectoryName(typeof(REU).Assembly.Location) + "/../../Communication/NoType/REU610_C.cid";
+			XmlDocument doc = new XmlDocument();
+			doc.Load(file);
+			((XmlElement)doc.GetElementsByTagName("IED")[0]).RemoveAttribute("type");
+			doc.Save(file);
+			// An IED without SCLIedType, shown in the data object structure (where its protocol is read) and imported in PST.
+			DataStructureObject ied = new DataStructureObject(DataStructureObjectType.Device);
+			ied.AddProperty("IEDType", DataStructureObject.DefaultTable, "REU610");
+			ied.AddProperty("RevisionREU610", DataStructureObject.DefaultTable, REU.REU610Revision.C);
+			ied.AddProperty("ProtocolName", DataStructureObject.DefaultTable, "NoType");
+			p.Bay.AddChild("REU610 2", ied, p.Reu);
+			p.Kernel.PCMNavigator.Active = DataStructureType.PST;
+			Assert.Equal("", Import(new PCMNavigatorStructureObject(p.Kernel, DataStructureType.PST, "REU610 2", ied, p.Reu)));
+			Assert.EndsWith("Fatal: " + texts.GetString("sclIedTypeNotValid") + ": ", (string)PCMLog.Entries[PCMLog.Entries.Count - 1]);
+			Assert.Equal("REU610", ied.GetPropertyValue("IEDType"));
 		}
 
 		[Fact]

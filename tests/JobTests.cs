@@ -3,6 +3,7 @@ using System.Collections;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using DRAVEVIO.PCM.Data;
 using DRAVEVIO.PCM.Data.EnumTypes;
 using DRAVEVIO.PCM.ObjectTypes.FI.REU;
@@ -92,6 +93,26 @@ namespace REU610.Tests
 			Assert.Equal("Setting group 2", parameters[3].ValueChoice[1].Description);
 			server.SetValue(p.Function, "Operation", "0");
 			Assert.Equal(IEDAccess.INVISIBLE, start.Access[0].Access);
+
+			// The same file with no whitespace between its elements reads alike.
+			Func<string, string> read = revision =>
+			{
+				Project project = new Project("PCM600", DataStructureType.PST, Program.FunctionID, revision);
+				return string.Join("; ", Program.LoadParameters(project, new ParameterDataServer()).Select(d => d.NativeName + " " + d.Caption + " " + d.MinimumValue + ".." + d.MaximumValue + " " + d.Unit + " " + d.Access[0].Access + " " + d.ValueChoice.Length));
+			};
+			string folder = Path.Combine(Path.GetDirectoryName(typeof(REU).Assembly.Location), "..", "..", "Parameters");
+			string texts = Path.Combine(folder, "Language Support", "en", "IEC");
+			File.WriteAllText(Path.Combine(folder, "PHLPTOC_0.xml"), Regex.Replace(File.ReadAllText(Path.Combine(folder, "PHLPTOC_1.xml")), @">\s+<", "><"));
+			File.Copy(Path.Combine(texts, "PHLPTOC_1.resources"), Path.Combine(texts, "PHLPTOC_0.resources"), true);
+			try
+			{
+				Assert.Equal(read("1"), read("0"));
+			}
+			finally
+			{
+				File.Delete(Path.Combine(folder, "PHLPTOC_0.xml"));
+				File.Delete(Path.Combine(texts, "PHLPTOC_0.resources"));
+			}
 		}
 
 		[Fact]
