@@ -437,7 +437,7 @@ namespace PST
 			get
 			{
 				// Comparison ignores case; an unmatched or missing use maps to NOTDEFINED.
-				if (String.Compare(parameterReader.Use(), "PRIMARY", true) == 0)
+				if (String.Compare(parameterReader.Use(), "PRIMARY", StringComparison.OrdinalIgnoreCase) == 0)
 					return PresentationFormat.PRIMARY;
 				else
 					if (String.Compare(parameterReader.Use(), "SECONDARY", true) == 0)
