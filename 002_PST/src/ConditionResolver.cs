@@ -408,13 +408,10 @@ namespace PST
 						node.Add("ChildNodes", childNode);
 						this.complexConditionTable.Add(stackval, node);
 
-						// Recurses into the inner XML. Reading it through a subtree reader leaves
-						// the reader on this element's end tag, so its children are not visited
-						// twice by the outer loop and the next sibling is not skipped.
-						XmlReader inner = condTree.ReadSubtree();
-						inner.Read();
-						BuildComplexConditionTable(nso,inner.ReadInnerXml());
-						inner.Close();
+						// Recurses into the inner XML. ParameterReader.getXMLValue leaves the reader
+						// on this element's end tag, so its children are not visited twice by the
+						// outer loop and the next sibling is not skipped.
+						BuildComplexConditionTable(nso,ParameterReader.getXMLValue(condTree));
 
 						// Increase condition evaluated counter
 						condsDone++;

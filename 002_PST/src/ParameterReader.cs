@@ -1034,7 +1034,7 @@ namespace PST
             return xReader.Prefix != null ? xReader.Prefix + ":" + xReader.LocalName : xReader.LocalName;
         }
 
-        private string getXMLValue(XmlReader xReader)
+        internal static string getXMLValue(XmlReader xReader)
         {
             // The content is read through a subtree reader, which leaves xReader on the element's
             // end tag, so the next Read returns the node after it.
