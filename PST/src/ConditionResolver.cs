@@ -183,7 +183,7 @@ namespace PST
 						// under the enclosing IED. If no IED is found or nothing matches, the null
 						// result throws on the next line, and the outer catch turns that into
 						// false.
-						parameter1 = GetDepencyEditedParameter(GetParentIEDNso(nso),parameter1Name);
+						parameter1 = GetDependencyEditedParameter(GetParentIEDNso(nso),parameter1Name);
 					}
 
 					// Parsed with an invariant-style "." decimal format so results do not depend
@@ -201,7 +201,7 @@ namespace PST
 					}
 					catch
 					{
-						parameter1 = GetDepencyParameter(GetParentIEDNso(nso),parameter1Name);
+						parameter1 = GetDependencyParameter(GetParentIEDNso(nso),parameter1Name);
 					}
 
 					parameterValue1 = Convert.ToDouble(parameter1.GetValue().ToString(), provider);
@@ -221,8 +221,7 @@ namespace PST
 					// Records the attribute that is compared ("min", "max" or another value). Only
 					// the first attribute recorded for a name is kept.
 					AddParameterToDependencyTable(parameter2Name, refAttr);
-					string refAtr = refAttr;
-					switch (refAtr)
+					switch (refAttr)
 					{
 							// Get the min value of Parameter2
 						case "min":
@@ -319,8 +318,7 @@ namespace PST
 						cond = false;
 						foreach (object nodeCounter in (ArrayList)node["ChildNodes"])
 						{
-							object returnValue = nodeCounter;
-							if ((bool)((Hashtable)complexConditionTable[(int)returnValue])["Condition"])
+							if ((bool)((Hashtable)complexConditionTable[(int)nodeCounter])["Condition"])
 								cond = true;
 						}
 					}
@@ -329,8 +327,7 @@ namespace PST
 						cond = true;
 						foreach (object nodeCounter in (ArrayList)node["ChildNodes"])
 						{
-							object returnValue = nodeCounter;
-							if (!(bool)((Hashtable)complexConditionTable[(int)returnValue])["Condition"])
+							if (!(bool)((Hashtable)complexConditionTable[(int)nodeCounter])["Condition"])
 								cond = false;
 						}
 					}
@@ -343,10 +340,9 @@ namespace PST
 							throw new Exception("NOT operator can't have more than 1 child.");
 						foreach (object nodeCounter in (ArrayList)node["ChildNodes"])
 						{
-							object returnValue = nodeCounter;
-							if (!(bool)((Hashtable)complexConditionTable[(int)returnValue])["Condition"])
+							if (!(bool)((Hashtable)complexConditionTable[(int)nodeCounter])["Condition"])
 								cond = true;
-							if ((bool)((Hashtable)complexConditionTable[(int)returnValue])["Condition"])
+							if ((bool)((Hashtable)complexConditionTable[(int)nodeCounter])["Condition"])
 								cond = false;
 						}
 					}
@@ -525,36 +521,36 @@ namespace PST
 		private IPCMNavigatorStructureObject GetParentIEDNso(IPCMNavigatorStructureObject selectedNso)
 		{
 			// Acquire access to the nso
-			IPCMNavigatorStructureObject funcNso = selectedNso;
+			IPCMNavigatorStructureObject iedNso = selectedNso;
 			// Walk up until an IED node or the root is reached
 			try
 			{
 				// Walks up until an IED revision or product-version node is found. It returns null
 				// at the root, at a missing parent, or on any exception.
-				while ((funcNso.Dso.DataStructureObjectType != DataStructureObjectType.IedRevision) 
-				       && (funcNso.Dso.DataStructureObjectType != DataStructureObjectType.IedProductVersion))
+				while ((iedNso.Dso.DataStructureObjectType != DataStructureObjectType.IedRevision) 
+				       && (iedNso.Dso.DataStructureObjectType != DataStructureObjectType.IedProductVersion))
 				{
-					funcNso = funcNso.GetParent();
-					if (funcNso == null || funcNso.Dso.DataStructureObjectType == DataStructureObjectType.Root)
+					iedNso = iedNso.GetParent();
+					if (iedNso == null || iedNso.Dso.DataStructureObjectType == DataStructureObjectType.Root)
 					{
-						funcNso = null;
+						iedNso = null;
 						break;
 					}
 				}
 			}
 			catch
 			{
-				funcNso = null;
+				iedNso = null;
 			}
 
-			return funcNso;
+			return iedNso;
 
 		}
 
 		/// <summary>
 		/// This method gets the Edited dependent Parameters of a conditional parameter.
 		/// </summary>
-		private IEditedParameter GetDepencyEditedParameter(IPCMNavigatorStructureObject funcNso, string paramName)
+		private IEditedParameter GetDependencyEditedParameter(IPCMNavigatorStructureObject funcNso, string paramName)
 		{
 			IEditedParameter parameter1 = null;
 			
@@ -577,7 +573,7 @@ namespace PST
 				// caller's catch.
 				foreach(IPCMNavigatorStructureObject subNso in funcNso.GetAllNodesOnObject())
 				{
-					parameter1 = GetDepencyEditedParameter(subNso,paramName);
+					parameter1 = GetDependencyEditedParameter(subNso,paramName);
 					if (parameter1 != null)
 						return parameter1;
 				}
@@ -588,7 +584,7 @@ namespace PST
 		/// <summary>
 		/// This method gets the non-Edited dependent Parameters of a conditional parameter.
 		/// </summary>
-		private IParameter GetDepencyParameter(IPCMNavigatorStructureObject funcNso, string paramName)
+		private IParameter GetDependencyParameter(IPCMNavigatorStructureObject funcNso, string paramName)
 		{
 			IParameter parameter1 = null;
 
@@ -615,7 +611,7 @@ namespace PST
 				}
 				else
 				{
-					parameter1 = GetDepencyParameter(subNso,paramName);
+					parameter1 = GetDependencyParameter(subNso,paramName);
 					if (parameter1 != null)
 						return parameter1;
 				}

@@ -34,21 +34,21 @@ namespace PST
 		/// Constructor to build new parameter type.
 		/// </summary>
 		/// <param name="xmlFrag">The xmlstring for the parameter.</param>
-		/// <param name="resouceManager">The ResourceManager linked with parameter pool.</param>
-		public ParameterData(string caseCount, string xmlFrag, ResourceManager resouceManager)
+		/// <param name="resourceManager">The ResourceManager linked with parameter pool.</param>
+		public ParameterData(string caseCount, string xmlFrag, ResourceManager resourceManager)
 		{
 			paramData = xmlFrag;
 			this.cases = caseCount;
 			parameterReader = new ParameterReader(xmlFrag);
-			this.resourceManager = resouceManager;
+			this.resourceManager = resourceManager;
 			
 		}
 
-		public ParameterData(string caseCount, string xmlFrag, ResourceManager resouceManager, IPCMNavigatorStructureObject nso)
+		public ParameterData(string caseCount, string xmlFrag, ResourceManager resourceManager, IPCMNavigatorStructureObject nso)
 		{
 			paramData = xmlFrag;
 			this.cases = caseCount;
-			this.resourceManager = resouceManager;
+			this.resourceManager = resourceManager;
 			parameterReader = new ParameterReader("0",this.paramData, nso, null, false, this.resourceManager);
 		}
 
@@ -93,13 +93,13 @@ namespace PST
 							IEditedParameter iEditedParameter = null;
 							try
 							{
-								iEditedParameter = (IEditedParameter)iParameterDataServer.GetEditedParameter(parameter.Owner, (string) key);
+								iEditedParameter = iParameterDataServer.GetEditedParameter(parameter.Owner, (string) key);
 							}
 							catch
 							{
 								// When the owner cannot resolve the dependency, the search widens
 								// to every function under the enclosing IED or unit.
-								iEditedParameter = (IEditedParameter)GetDepencyEditedParameter(GetParentIEDNso(parameter.Owner), (string) key);
+								iEditedParameter = GetDependencyEditedParameter(GetParentIEDNso(parameter.Owner), (string) key);
 							}
 							if (iEditedParameter == null)
 								continue;
@@ -127,7 +127,7 @@ namespace PST
 							}
 							catch
 							{
-								iParameter = GetDepencyParameter(GetParentIEDNso(parameter.Owner), (string) key);
+								iParameter = GetDependencyParameter(GetParentIEDNso(parameter.Owner), (string) key);
 							}
 							if (iParameter == null)
 								continue;
@@ -280,7 +280,7 @@ namespace PST
 			{
 				// The result always has three slots, indexed BASIC, ADVANCED, EXPERT; a slot stays
 				// null when no reader row maps to that category.
-				ParameterAccess[] acccess = new ParameterAccess[3];
+				ParameterAccess[] access = new ParameterAccess[3];
 
 				ParameterCategory category;
 				IEDAccess rw;
@@ -391,19 +391,19 @@ namespace PST
 					switch(category)
 					{
 						case ParameterCategory.BASIC:
-							acccess[0] = new ParameterAccess(category,rw,hot);
+							access[0] = new ParameterAccess(category,rw,hot);
 							break;
 
 						case ParameterCategory.ADVANCED:
-							acccess[1] = new ParameterAccess(category,rw,hot);
+							access[1] = new ParameterAccess(category,rw,hot);
 							break;
 
 						case ParameterCategory.EXPERT:
-							acccess[2] = new ParameterAccess(category,rw,hot);
+							access[2] = new ParameterAccess(category,rw,hot);
 							break;								
 					}
 				}
-				return acccess;
+				return access;
 			}
 		}
 
@@ -546,7 +546,7 @@ namespace PST
 
 		//get the dependency's IEditParameter object
 		private IEditedParameter
-			GetDepencyEditedParameter(IPCMNavigatorStructureObject funcNso, string paramName)
+			GetDependencyEditedParameter(IPCMNavigatorStructureObject funcNso, string paramName)
 		{
 			IEditedParameter p = null;
 			if (funcNso == null)
@@ -555,7 +555,7 @@ namespace PST
 			{
 				try
 				{
-					p = (IEditedParameter) iParameterDataServer.GetEditedParameter(funcNso, paramName);
+					p = iParameterDataServer.GetEditedParameter(funcNso, paramName);
 					return p;
 				}
 				catch
@@ -566,7 +566,7 @@ namespace PST
 				IPCMNavigatorStructureObject [] nSOs = funcNso.GetAllNodesOnObject();
 				foreach (IPCMNavigatorStructureObject nSO in nSOs)
 				{
-					p = GetDepencyEditedParameter(nSO, paramName);
+					p = GetDependencyEditedParameter(nSO, paramName);
 					if (p != null)
 						return p;		
 				}
@@ -575,7 +575,7 @@ namespace PST
 		}
 
 		//get the dependency's IParameter object
-		private IParameter GetDepencyParameter(IPCMNavigatorStructureObject funcNso, string paramName)
+		private IParameter GetDependencyParameter(IPCMNavigatorStructureObject funcNso, string paramName)
 		{
 			IParameter p = null;
 			if (funcNso == null)
@@ -595,7 +595,7 @@ namespace PST
 				}
 				else
 				{
-					p = GetDepencyParameter(nSO, paramName);
+					p = GetDependencyParameter(nSO, paramName);
 					if (p != null)
 						return p;		
 				}

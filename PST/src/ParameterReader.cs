@@ -61,7 +61,7 @@ namespace PST
 			this.readNativeName(xmlFrag);
 		}
 
-		public ParameterReader(string cases, string xmlFrag, IPCMNavigatorStructureObject nso, IParameterDataServer parameterDataServer, bool accountEditedParameters, System.Resources.ResourceManager resouceManager)
+		public ParameterReader(string cases, string xmlFrag, IPCMNavigatorStructureObject nso, IParameterDataServer parameterDataServer, bool accountEditedParameters, System.Resources.ResourceManager resourceManager)
 		{
 			funcNso = nso;
 			// A fixed "." decimal separator makes Min, Max, Step and Length parse the same way
@@ -72,7 +72,7 @@ namespace PST
 			this.provider.NumberGroupSeparator = ",";
 			this.parameterDataServer = parameterDataServer;
 			this.accountEditedParameters = accountEditedParameters;
-			this.readAttributes(cases, xmlFrag, resouceManager, nso);
+			this.readAttributes(cases, xmlFrag, resourceManager, nso);
 			// The format provider is only needed while reading, so it is released once the fields
 			// are filled.
 			this.provider = null;
