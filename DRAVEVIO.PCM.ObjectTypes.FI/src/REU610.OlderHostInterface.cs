@@ -58,7 +58,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
         /// Replaced by a new wizard on every GetConfigurationWizard call; only the latest one is
         /// kept.
         /// </summary>
-        private ConfigurationWizardAvanti otw;
+        private ConfigurationWizardAvanti configurationWizardAvanti;
         /// <summary>
         /// Holds the dialog opened by StartWizard; each call replaces it with a new form.
         /// </summary>
@@ -835,9 +835,9 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
 
         public PCMConfigurationWizard.IPCMConfigurationWizard GetConfigurationWizard()
         {
-            // A new wizard object is created and kept in otw on every request.
-            otw = new ConfigurationWizardAvanti();
-            return otw;
+            // A new wizard object is created and kept in configurationWizardAvanti on every request.
+            configurationWizardAvanti = new ConfigurationWizardAvanti();
+            return configurationWizardAvanti;
         }
 
         /// <summary>

@@ -348,8 +348,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
 
 			// The same five parent names are returned for every structure type, because dst is not
 			// read.
-			string [] boo = new string[5]{"SPA Subnetwork", "IEC61850 Dongle", "IEC61850 Dongle 1.1.1", "IEC61850 IED GW", "Bay"};
-			return boo;
+			return new string[5]{"SPA Subnetwork", "IEC61850 Dongle", "IEC61850 Dongle 1.1.1", "IEC61850 IED GW", "Bay"};
 		}
 		
 
@@ -565,16 +564,16 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
 			// comes back, and callers then combine "" with a bare file name, which gives a
 			// relative path.
 			string adr = "";
-			string fileName = "";
+			string directory = "";
             
 			try
 			{
 				adr = GetConPackRootDirectory();
-				fileName = Path.Combine(adr, "Parameters");
+				directory = Path.Combine(adr, "Parameters");
 			}
 			catch{}
 
-			return fileName;
+			return directory;
 		}
 
 		/// <summary>
@@ -583,7 +582,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
 		private string GetThisDescriptionFileDirectory()
 		{
 			string adr = "";
-			string fileName = "";
+			string directory = "";
             
 			try
 			{
@@ -592,11 +591,11 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
 				// give C:\Root, and the result is C:\Root\Parameters. Any failure returns "".
 				adr =  this.GetType().Assembly.Location.ToString();
 				adr = Directory.GetParent(adr).Parent.Parent.FullName;
-				fileName = Path.Combine(adr, "Parameters");
+				directory = Path.Combine(adr, "Parameters");
 			}
 			catch{}
 
-			return fileName;
+			return directory;
 		}
 
 		/// <summary>
@@ -664,13 +663,13 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
 		{
 			// Starts from true, so when the tool, the method or the call is not available, the
 			// result is IEC.
-			bool UseANSI = true;
+			bool useIEC = true;
 				try
 				{
 				//dynamic call since older user management interfaces
-				IPCMUserManagement umsIEC = (IPCMUserManagement)kernel.GetToolDescriptorInstance("UMS");
+				IPCMUserManagement ums = (IPCMUserManagement)kernel.GetToolDescriptorInstance("UMS");
 
-				System.Type umsType = umsIEC.GetType();
+				System.Type umsType = ums.GetType();
 
 				if(null != umsType.GetMethod("UseIEC"))
 				{
@@ -680,7 +679,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
 						BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 					// Holds the return value of UseIEC. False gives "ANSI"; true, or no call at
 					// all, gives "IEC".
-					UseANSI = (bool)umsType.InvokeMember("UseIEC", flags, null, umsIEC, null);	
+					useIEC = (bool)umsType.InvokeMember("UseIEC", flags, null, ums, null);	
 				}
 				else
 				{
@@ -695,7 +694,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
 			}
 			catch{}
 
-			if(!UseANSI)
+			if(!useIEC)
 				return "ANSI";
 
 			return "IEC";
@@ -747,14 +746,14 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
 		/// </summary>
 		private void nuller_Click(Object sender, PCMVerbEventArgs e)
 		{
-			long i = System.GC.GetTotalMemory(true) / 1000;//convert to kB
-			long returnValues = 0;
+			long memory = System.GC.GetTotalMemory(true) / 1000;//convert to kB
+			long deltaMem = 0;
 
-			returnValues = i - paramMemoryUsage;
+			deltaMem = memory - paramMemoryUsage;
 			
-			MessageBox.Show("Memory usage now: \t" + i.ToString() + "kB\nMemory usage since last click: \t" + returnValues.ToString() + "kB");
+			MessageBox.Show("Memory usage now: \t" + memory.ToString() + "kB\nMemory usage since last click: \t" + deltaMem.ToString() + "kB");
 
-			this.paramMemoryUsage = i;
+			this.paramMemoryUsage = memory;
 		}
 
 
@@ -767,7 +766,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
 		public DRAVEVIO.PCM.PCMInterfaces.Tools.PST.IPCMParameterDispatcher GetParameterDispatcher()
 		{
 			// A new dispatcher is created on every call; none is cached.
-			return (DRAVEVIO.PCM.PCMInterfaces.Tools.PST.IPCMParameterDispatcher) new DRAVEVIO.FI.ParameterDispatcher.ParameterDispatcher();
+			return new DRAVEVIO.FI.ParameterDispatcher.ParameterDispatcher();
 		}
 
 		#endregion IPCMParameterDispatcherBroker
@@ -974,7 +973,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
 					return null ;
 
 				PST.MenuBuilder mn = new PST.MenuBuilder();
-				IParameterMenu ipmn = (IParameterMenu)mn.GetMenu(xmldoc, rs);
+				IParameterMenu ipmn = mn.GetMenu(xmldoc, rs);
 
 				
 				// Only an empty caption, not a null one, is replaced by the object's caption.
@@ -1013,10 +1012,10 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
 		/// <returns> An object implementing the IPCMConfigurationWizard interface.</returns>
 		public DRAVEVIO.PCM.PCMConfigurationWizard.IPCMConfigurationWizard GetConfigurationWizard()
 		{
-			// A new wizard is created on each call and kept in otw, which always holds the most
-			// recent one.
-			otw = new DRAVEVIO.FI.ConfigurationWizardAvanti.ConfigurationWizardAvanti();
-			return otw;
+			// A new wizard is created on each call and kept in configurationWizardAvanti, which
+			// always holds the most recent one.
+			configurationWizardAvanti = new DRAVEVIO.FI.ConfigurationWizardAvanti.ConfigurationWizardAvanti();
+			return configurationWizardAvanti;
 		}
 		
 		/// <summary>
@@ -1076,7 +1075,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
 		{
 			DRAVEVIO.PCM.PCMInterfaces.Tools.PCMDocumentVerbCollection pcmdvc = new DRAVEVIO.PCM.PCMInterfaces.Tools.PCMDocumentVerbCollection();
 
-			string fileName = "";
+			string language = "";
 			string prefixFile = "Documents";
 			
 			string filePath = "";
@@ -1101,16 +1100,16 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
 			// folder.
 			langPath = System.IO.Path.Combine(System.IO.Path.Combine(System.IO.Path.Combine(adr, prefixFile), "EN"), "IEC");
 
-			// Holds the language code, for example fi or EN, not a file name.
-			fileName = this.GetLanguage();
+			// Holds the language code, for example fi or EN.
+			language = this.GetLanguage();
 
-			filePath = System.IO.Path.Combine(System.IO.Path.Combine(adr, prefixFile), fileName);
+			filePath = System.IO.Path.Combine(System.IO.Path.Combine(adr, prefixFile), language);
 			if(!System.IO.Directory.Exists(filePath))
 			{
-				fileName = "EN";
+				language = "EN";
 			}				
 
-			filePath = System.IO.Path.Combine(System.IO.Path.Combine(System.IO.Path.Combine(adr, prefixFile), fileName), this.GetStandard());
+			filePath = System.IO.Path.Combine(System.IO.Path.Combine(System.IO.Path.Combine(adr, prefixFile), language), this.GetStandard());
 			if(!System.IO.Directory.Exists(filePath))
 			{
 				filePath = langPath;
@@ -1153,8 +1152,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
 			// The user guide verb is added only when a matching file was found.
 			if(System.IO.File.Exists(libguide))
 			{
-				PCMDocumentVerb u = new PCMDocumentVerb(resourceManager.GetString("userGuide"),libguide);
-				pcmdvc.Add(u);
+				pcmdvc.Add(new PCMDocumentVerb(resourceManager.GetString("userGuide"),libguide));
 			}
 			try
 			{
@@ -1529,9 +1527,9 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
 
 				try
 				{
-					using (System.IO.StreamReader sw = new System.IO.StreamReader(fileName))
+					using (System.IO.StreamReader reader = new System.IO.StreamReader(fileName))
 					{
-						while (((strLine = sw.ReadLine()) != null))
+						while (((strLine = reader.ReadLine()) != null))
 						{
 							stringSplitted = strLine.Split(splitChar);
 							// A line without '=' is skipped. For the first line with a given key
@@ -1555,7 +1553,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
 									ht.Add(stringSplitted[0], val);
 							}
 						}
-						sw.Close();
+						reader.Close();
 					}						
 				}
 				catch(Exception LNException)
@@ -1733,7 +1731,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
 
 				PST.MenuBuilder mn = new PST.MenuBuilder();
 				// Passing null gives MenuBuilder no resource manager to resolve texts with.
-				IParameterMenu ipmn = (IParameterMenu)mn.GetMenu( xmldoc, null);
+				IParameterMenu ipmn = mn.GetMenu( xmldoc, null);
 			
 				if(((PST.ParameterMenu)ipmn).Caption != null && ((PST.ParameterMenu)ipmn).Caption == "")
 					((PST.ParameterMenu)ipmn).Caption = nso.Caption;
@@ -1822,7 +1820,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
 				PST.MenuBuilder mn = new PST.MenuBuilder();
 				// Menu texts are resolved through rs, which points at the folder returned in
 				// paramResDir.
-				IParameterMenu ipmn = (IParameterMenu)mn.GetMenu(xmldoc, rs);
+				IParameterMenu ipmn = mn.GetMenu(xmldoc, rs);
 
 				if(((PST.ParameterMenu)ipmn).Caption != null && ((PST.ParameterMenu)ipmn).Caption == "")
 					((PST.ParameterMenu)ipmn).Caption = nso.Caption;

@@ -68,7 +68,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
 
 		//Hardware configuration properties
 
-		private DRAVEVIO.FI.ConfigurationWizardAvanti.ConfigurationWizardAvanti otw;
+		private DRAVEVIO.FI.ConfigurationWizardAvanti.ConfigurationWizardAvanti configurationWizardAvanti;
 		/// <summary>
 		/// Holds the last wizard dialog opened by StartWizard.
 		/// </summary>
@@ -90,7 +90,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
 		/// <summary>
 		/// Imports and exports the device configuration.
 		/// </summary>
-		private REU.Import import = new DRAVEVIO.PCM.ObjectTypes.FI.REU.Import();
+		private REU.Import import = new REU.Import();
 
 		/// <summary>
 		/// Stays null until Initialize or ObjectCreate sets it, and Dispose clears it again.

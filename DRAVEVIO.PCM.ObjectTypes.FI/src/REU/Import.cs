@@ -366,7 +366,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.REU
 					string chkType = iedTypes[i];
 					if(chkType.ToUpper().Equals(Convert.ToString(iedType).ToUpper()))
 					{
-						reuType = REU610.REUType.Parse(typeof(REU610.REUType),chkType,true);
+						reuType = Enum.Parse(typeof(REU610.REUType),chkType,true);
 						reuTypeFound = true;
 						break;
 					}
@@ -380,7 +380,7 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI.REU
 				{
 					// When no member matches, IEDType stays as it was and the method still returns
 					// true.
-					new DRAVEVIO.PCM.Utility.Exceptions.PCMToolException(resourceManager.GetString("sclIedTypeNotValid")+ ": " + Convert.ToString(iedType), DRAVEVIO.PCM.Utility.Logging.Category.Fatal);
+					new PCMToolException(resourceManager.GetString("sclIedTypeNotValid")+ ": " + Convert.ToString(iedType), Category.Fatal);
 				}
 			}
 			return importSuccesfull;
