@@ -1086,15 +1086,6 @@ namespace DRAVEVIO.PCM.ObjectTypes.FI
 			string adr = "";
             
 			adr = this.GetConPackRootDirectory();
-			string separator = "\\";
-			char[] SEP = separator.ToCharArray();
-			string[] temp =  null;
-			temp = adr.Split(SEP);
-						
-			if(temp.Length > 0)
-			{
-				string tmp = temp[temp.Length - 1];
-			}
 
 			// Fallback folder, searched when a file is not found in the language and standard
 			// folder.
