@@ -12,7 +12,7 @@ using REU = DRAVEVIO.PCM.ObjectTypes.FI.REU610;
 
 namespace REU610.Tests
 {
-	/// <summary>Generate configuration: REU610's import and export verbs with the host's SCL tools, as job 14 runs them.</summary>
+	/// <summary>Generate configuration: REU610's import and export verbs with the host's SCL tools, as the example host runs them.</summary>
 	public class ImportTests
 	{
 		private Project p = new Project("PCM600", DataStructureType.DataObjects, Program.FunctionID, Program.FunctionRevision);
