@@ -1,4 +1,4 @@
-// Example host, generate configuration: REU610's import and export verbs with the host's
+// Example host: generate configuration, REU610's import and export verbs with the host's
 // SCL tools, on the shipped .cid, on one without IED name and with the tools missing. The user of
 // this host closes each message box as it opens; Mono's message box form keeps its text.
 using System;
